@@ -36,7 +36,7 @@ namespace UnitedUI
             m_dicReg["09"] = new SingleRegister("09",false,false, "CTRL2", new string[] { "", "", "SIN_MULTI", "IMP_SEL", "SW_RST", "SLEEP", "MFM_SEL_1", "MFM_SEL_0" });
             m_dicReg["0A"] = new SingleRegister("0A",false,false, "Ref_rst1", new string[] { "CH_OFF_7", "CH_OFF_6", "CH_OFF_5", "CH_OFF_4", "CH_OFF_3", "CH_OFF_2", "CH_OFF_1", "CH_OFF_0" });
             m_dicReg["0B"] = new SingleRegister("0B",false,false, "Ref_rst2", new string[] { "CH_OFF_15", "CH_OFF_14", "CH_OFF_13", "CH_OFF_12", "CH_OFF_11", "CH_OFF_10", "CH_OFF_9", "CH_OFF_8" });
-            m_dicReg["0C"] = new SingleRegister("0C",false, false, "Ch_hold1", new string[] { "CH_HOLD_7", "CH_HOLD_6", "CH_HOLD_5", "CH_HOLD_4", "CH_HOLD_3", "CH_HOLD_2", "CH_HOLD_1", "CH_OFF_0" });
+            m_dicReg["0C"] = new SingleRegister("0C",false, false, "Ch_hold1", new string[] { "CH_HOLD_7", "CH_HOLD_6", "CH_HOLD_5", "CH_HOLD_4", "CH_HOLD_3", "CH_HOLD_2", "CH_HOLD_1", "CH_HOLD_0" });
             m_dicReg["0D"] = new SingleRegister("0D",false,false, "Ch_hold2", new string[] { "CH_HOLD_15", "CH_HOLD_14", "CH_HOLD_13", "CH_HOLD_12", "CH_HOLD_11", "CH_HOLD_10", "CH_HOLD_9", "CH_HOLD_8" });
             m_dicReg["0E"] = new SingleRegister("0E",false, false, "Cal_hold1", new string[] { "CH_CAL_EN_7", "CH_CAL_EN_6", "CH_CAL_EN_5", "CH_CAL_EN_4", "CH_CAL_EN_3", "CH_CAL_EN_2", "CH_CAL_EN_1", "CH_CAL_EN_0" });
             m_dicReg["0F"] = new SingleRegister("0F",false,false, "Cal_hold2", new string[] { "CH_CAL_EN_15", "CH_CAL_EN_14", "CH_CAL_EN_13", "CH_CAL_EN_12", "CH_CAL_EN_11", "CH_CAL_EN_10", "CH_CAL_EN_9", "CH_CAL_EN_8" });
@@ -69,8 +69,8 @@ namespace UnitedUI
             m_dicReg["3D"] = new SingleRegister("3D",true,false, "", new string[] { "", "", "", "", "BIST_START_3", "BIST_START_2", "BIST_START_1", "BIST_START_0" });
             m_dicReg["3E"] = new SingleRegister("3E",true,false, "", new string[] { "", "RESULT3_0_CNT", "RESULT2_0_CNT", "RESULT1_0_CNT", "", "BIST3_RESULT", "BIST2_RESULT", "BIST1_RESULT" });
             m_dicReg["3F"] = new SingleRegister("3F",true,false, "", new string[] { "MON_JITT_9", "MON_JITT_8", "JITT_OPTION_5", "JITT_OPTION_4", "JITT_OPTION_3", "JITT_OPTION_2", "JITT_OPTION_1", "JITT_OPTION_0" });
-            m_dicReg["40"] = new SingleRegister("40",true,false, "Force_en", new string[] { "MON_JITT_7", "MON_JITT_6", "MON_JITT_5", "MON_JITT_4", "MON_JITT_3", "MON_JITT_2", "MON_JITT_1", "MON_JITT_0" });
-            m_dicReg["41"] = new SingleRegister("41",false,false, "", new string[] { "FORCE_EN", "EXP_SEL", "EXP_TIME_3", "EXP_TIME_2", "EXP_TIME_1", "EXP_TIME_0", "EXP_MODE", "EXP_EN" });
+            m_dicReg["40"] = new SingleRegister("40",true,false, "", new string[] { "MON_JITT_7", "MON_JITT_6", "MON_JITT_5", "MON_JITT_4", "MON_JITT_3", "MON_JITT_2", "MON_JITT_1", "MON_JITT_0" });
+            m_dicReg["41"] = new SingleRegister("41",false,false, "Force_en", new string[] { "FORCE_EN", "EXP_SEL", "EXP_TIME_3", "EXP_TIME_2", "EXP_TIME_1", "EXP_TIME_0", "EXP_MODE", "EXP_EN" });
             m_dicReg["42"] = new SingleRegister("42",true,false, "", new string[] { "", "", "FIT_SEL", "FAST_EN", "FAST_MODE", "HALF_SEL_2", "HALF_SEL_1", "HALF_SEL_0" });
             m_dicReg["43"] = new SingleRegister("43",true,false, "", new string[] { "HALF_TH_BF_3", "HALF_TH_BF_2", "HALF_TH_BF_1", "HALF_TH_BF_0", "HALF_TH_BS_3", "HALF_TH_BS_2", "HALF_TH_BS_1", "HALF_TH_BS_0" });
             m_dicReg["44"] = new SingleRegister("44",true,false, "", new string[] { "IDLE_TIME2_2", "IDLE_TIME2_1", "IDLE_TIME2_0", "IDLE_TIME1_1", "IDLE_TIME1_0", "IDLE_TIME0_2", "IDLE_TIME0_1", "IDLE_TIME0_0" });
@@ -78,7 +78,7 @@ namespace UnitedUI
             m_dicReg["46"] = new SingleRegister("46",true,false, "", new string[] { "SEN_START_TH_7", "SEN_START_TH_6", "SEN_START_TH_5", "SEN_START_TH_4", "SEN_START_TH_3", "SEN_START_TH_2", "SEN_START_TH_1", "SEN_START_TH_0" });
            
             // Runs before the count is taken, so the masks see the full table. The count includes
-            // every register added above, 48 in all.
+            // every register added above, 49 in all.
             SetBitEnabled();
             // The count is taken from the dictionary rather than kept separately, so adding or
             // removing a register line updates it automatically.

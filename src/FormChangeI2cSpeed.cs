@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace UnitedUI
+{
+    class FormChangeI2cSpeed : Form
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace UnitedUI
+{
+    class FormChangeMonInterval : Form
+    {
+    }
+}
