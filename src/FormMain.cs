@@ -11,7 +11,7 @@ using System.Windows.Forms;
 namespace UnitedUI
 {
     /// <summary>
-    /// The main window. It owns the serial link, shows the register table and a log, and sends
+    /// The main window. It owns the serial link, shows the register table, the monitors and a log, and sends
     /// the commands of every form.
     /// </summary>
     class FormMain : Form
@@ -19,6 +19,11 @@ namespace UnitedUI
         #region ===== Member Variable =====
         private const int BIT_COL = 2;
         private const int VALUE_COL = 10;
+        /// <summary>
+        /// The log box keeps the newest lines only: the monitor streams add many a second, and a
+        /// longer list slows every addition.
+        /// </summary>
+        private const int LOG_MAX_LINES = 500;
 
         private SerialPort m_port;
         private string m_sRecvBuf = "";
@@ -30,6 +35,12 @@ namespace UnitedUI
             Dock = DockStyle.Fill, AllowUserToAddRows = false, RowHeadersVisible = false, MultiSelect = false,
             SelectionMode = DataGridViewSelectionMode.FullRowSelect
         };
+        internal DataGridView m_dgvMon = new DataGridView
+        {
+            Dock = DockStyle.Right, Width = 380, AllowUserToAddRows = false, RowHeadersVisible = false, ReadOnly = true,
+            AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill
+        };
+        internal TextBox m_txtRelay = new TextBox { Width = 140 };
         internal ListBox m_lstLog = new ListBox { Dock = DockStyle.Bottom, Height = 160, HorizontalScrollbar = true };
         #endregion
 
@@ -61,13 +72,32 @@ namespace UnitedUI
             m_dgvReg.CellContentClick += (s, e) => m_dgvReg.CommitEdit(DataGridViewDataErrorContexts.Commit);
             m_dgvReg.CellValueChanged += RegCellValueChanged;
 
+            m_dgvMon.Columns.Add("Ch", "Ch");
+            foreach (string sCol in new[] { "Touch", "Sensor", "Reference", "Percent" }) m_dgvMon.Columns.Add(sCol, sCol);
+            for (int i = 0; i < Define.MAX_CH_CNT; i++)
+            {
+                m_dgvMon.Rows.Add(i == Define.DM_CH_IDX ? "DM" : $"CH{i + 1}");
+                ShowMonitorRow(i);
+            }
+
             AddButton("Read All", (s, e) => SendPacket(Packet.Kinds.RegRead, ""));
             AddButton("Write All", (s, e) => SendPacket(Packet.Kinds.RegWrite,
                 string.Concat(Define.RegControl.Registers.Select(r => r.Addr + r.Value.ToString("X2")))));
             AddButton("Read", (s, e) => SendPacket(Packet.Kinds.RegSingleRead, SelectedReg().Addr));
             AddButton("Write", (s, e) => SendPacket(Packet.Kinds.RegSingleWrite, SelectedReg().Addr + SelectedReg().Value.ToString("X2")));
+            AddMonitorSwitch("Touch Monitor", Packet.Kinds.RegMonTouch);
+            AddMonitorSwitch("Detail Monitor", Packet.Kinds.RegMonDetails);
+            AddButton("Base Info", (s, e) => SendPacket(Packet.Kinds.RegReadBaseInfo));
+            AddButton("SW Reset", (s, e) => SendPacket(Packet.Kinds.RegSwReset));
+            AddButton("HW Reset", (s, e) => SendPacket(Packet.Kinds.RegHwReset));
+            AddButton("FW Version", (s, e) => SendPacket(Packet.Kinds.HwReadJigFwVer));
+            AddButton("Lib Version", (s, e) => SendPacket(Packet.Kinds.HwReadJigLibVer));
+            AddButton("Relay Read", (s, e) => SendPacket(Packet.Kinds.HwReadRelayStatus));
+            m_pnlButtons.Controls.Add(m_txtRelay);
+            AddButton("Relay Set", (s, e) => SendPacket(Packet.Kinds.HwSetRelay, m_txtRelay.Text));
 
             Controls.Add(m_dgvReg);
+            Controls.Add(m_dgvMon);
             Controls.Add(m_lstLog);
             Controls.Add(m_pnlButtons);
             m_tmrPacket.Tick += (s, e) => ProcessPackets();
@@ -77,6 +107,12 @@ namespace UnitedUI
             Button btn = new Button { Text = text, AutoSize = true };
             btn.Click += click;
             m_pnlButtons.Controls.Add(btn);
+        }
+        private void AddMonitorSwitch(string text, Packet.Kinds kind)
+        {
+            CheckBox chk = new CheckBox { Text = text, AutoSize = true, Appearance = Appearance.Button };
+            chk.CheckedChanged += (s, e) => SendPacket(kind, chk.Checked);
+            m_pnlButtons.Controls.Add(chk);
         }
         #endregion
 
@@ -185,17 +221,19 @@ namespace UnitedUI
         /// </summary>
         public void ProcessPackets()
         {
+            List<string> lstLines = new List<string>();
             while (Dequeue(Define.RpkQue, out Packet pk))
             {
                 try
                 {
-                    Log(ShowPacket(pk));
+                    lstLines.Add(ShowPacket(pk));
                 }
                 catch (Exception ex)
                 {
-                    Log($"{pk.Kind}: {ex.Message}");
+                    lstLines.Add($"{pk.Kind}: {ex.Message}");
                 }
             }
+            if (lstLines.Count > 0) Log(lstLines.ToArray());
         }
         /// <summary>
         /// Updates the views from one packet and returns its log line.
@@ -216,6 +254,26 @@ namespace UnitedUI
                 case Packet.Kinds.RegSingleRead:
                     RefreshRegisters();
                     return $"RX {Define.RegControl.OneByteAddr}={Define.RegControl.OneByteVal}";
+                case Packet.Kinds.RegMonTouch:
+                    for (int i = 0; i < Define.TCH_CH_CNT; i++)
+                    {
+                        Define.MonData.Touch[i] = pk.Touch[i] == '1';
+                        ShowMonitorRow(i);
+                    }
+                    return "RT " + pk.Touch;
+                case Packet.Kinds.RegMonDetails:
+                    Define.MonData.SenCount[pk.Channel] = pk.SenCount;
+                    Define.MonData.RefCount[pk.Channel] = pk.RefCount;
+                    Define.MonData.TouchPer[pk.Channel] = pk.TouchPer;
+                    ShowMonitorRow(pk.Channel);
+                    return $"RP Slot={pk.Channel} Sensor={pk.SenCount} Reference={pk.RefCount} Percent={pk.TouchPer}";
+                case Packet.Kinds.HwReadRelayStatus:
+                    m_txtRelay.Text = Define.GV.Relay.Status;
+                    return "HR " + Define.GV.Relay.Status;
+                case Packet.Kinds.HwReadJigFwVer:
+                    return $"HF Version={pk.FWVersion} Date={pk.FWMakeDate} TargetIC={pk.FWTargetIC}";
+                case Packet.Kinds.HwReadJigLibVer:
+                    return "HL Version=" + pk.JigLibVer;
                 case Packet.Kinds.RegWrite:
                     return $"RW Succ={pk.Succ} Written={pk.VerifyResult[0]} Matched={pk.VerifyResult[1]} FirstDiff={pk.VerifyResult[2]}";
                 default:
@@ -257,19 +315,37 @@ namespace UnitedUI
         }
         #endregion
 
+        #region ===== Monitor View =====
+        private void ShowMonitorRow(int slot)
+        {
+            MonitorData mon = Define.MonData;
+            DataGridViewCellCollection cells = m_dgvMon.Rows[slot].Cells;
+            cells[1].Value = mon.Touch[slot] ? "ON" : "";
+            cells[2].Value = mon.SenCount[slot];
+            cells[3].Value = mon.RefCount[slot];
+            cells[4].Value = mon.TouchPer[slot];
+        }
+        #endregion
+
         #region ===== Log =====
         /// <summary>
-        /// Adds a line to the log box; from another thread it is handed to the form's thread.
+        /// Adds lines to the log box; from another thread they are handed to the form's thread.
         /// </summary>
-        private void Log(string text)
+        private void Log(params string[] lines)
         {
             if (InvokeRequired)
             {
-                BeginInvoke(new Action<string>(Log), text);
+                BeginInvoke(new Action<string[]>(Log), new object[] { lines });
                 return;
             }
-            m_lstLog.Items.Add($"{DateTime.Now:HH:mm:ss.fff} {text}");
+            m_lstLog.BeginUpdate();
+            foreach (string sLine in lines)
+            {
+                m_lstLog.Items.Add($"{DateTime.Now:HH:mm:ss.fff} {sLine}");
+            }
+            while (m_lstLog.Items.Count > LOG_MAX_LINES) m_lstLog.Items.RemoveAt(0);
             m_lstLog.TopIndex = m_lstLog.Items.Count - 1;
+            m_lstLog.EndUpdate();
         }
         #endregion
     }

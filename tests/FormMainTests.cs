@@ -56,5 +56,27 @@ namespace UnitedUI.Tests
                 Assert.Equal("80", row.Cells[10].Value);
             }
         }
+
+        [Fact]
+        public void MonitorAndRelayRepliesReachTheViews()
+        {
+            using (FormMain frm = Open(Define.LoginIds.Engineer))
+            {
+                frm.ReceiveText("@RT0100000000000001#@RP0103200384FF#@RP1003E803E800#@HR0100000000000001#");
+                frm.ProcessPackets();
+
+                Assert.Equal(new[] { false, true, false }, Define.MonData.Touch.Take(3));
+                Assert.True(Define.MonData.Touch[15]);
+                Assert.Equal("ON", frm.m_dgvMon.Rows[15].Cells[1].Value);
+                Assert.Equal(new object[] { "CH2", "ON", (ushort)800, (ushort)900, (byte)255 },
+                    frm.m_dgvMon.Rows[1].Cells.Cast<DataGridViewCell>().Select(c => c.Value));
+                Assert.Equal((ushort)1000, Define.MonData.SenCount[Define.DM_CH_IDX]);
+                Assert.Equal("DM", frm.m_dgvMon.Rows[Define.DM_CH_IDX].Cells[0].Value);
+                Assert.Equal((ushort)1000, frm.m_dgvMon.Rows[Define.DM_CH_IDX].Cells[2].Value);
+
+                Assert.Equal("0100000000000001", Define.GV.Relay.Status);
+                Assert.Equal("0100000000000001", frm.m_txtRelay.Text);
+            }
+        }
     }
 }
