@@ -95,6 +95,9 @@ namespace UnitedUI
             AddButton("Relay Read", (s, e) => SendPacket(Packet.Kinds.HwReadRelayStatus));
             m_pnlButtons.Controls.Add(m_txtRelay);
             AddButton("Relay Set", (s, e) => SendPacket(Packet.Kinds.HwSetRelay, m_txtRelay.Text));
+            AddButton("Monitor Interval", (s, e) => ShowSetting(new FormChangeMonInterval()));
+            AddButton("I2C Speed", (s, e) => ShowSetting(new FormChangeI2cSpeed()));
+            AddButton("I2C Address", (s, e) => ShowSetting(new FormChangeI2cAddr()));
 
             Controls.Add(m_dgvReg);
             Controls.Add(m_dgvMon);
@@ -107,6 +110,10 @@ namespace UnitedUI
             Button btn = new Button { Text = text, AutoSize = true };
             btn.Click += click;
             m_pnlButtons.Controls.Add(btn);
+        }
+        private void ShowSetting(Form frm)
+        {
+            using (frm) frm.ShowDialog(this);
         }
         private void AddMonitorSwitch(string text, Packet.Kinds kind)
         {
@@ -274,6 +281,10 @@ namespace UnitedUI
                     return $"HF Version={pk.FWVersion} Date={pk.FWMakeDate} TargetIC={pk.FWTargetIC}";
                 case Packet.Kinds.HwReadJigLibVer:
                     return "HL Version=" + pk.JigLibVer;
+                case Packet.Kinds.RegReadI2cAddr:
+                case Packet.Kinds.RegWriteI2cAddr:
+                    Define.T_FrmChangeChipId?.ShowI2cAddr(pk.I2cAddr);
+                    return $"{pk.Kind} I2cAddr={pk.I2cAddr}";
                 case Packet.Kinds.RegWrite:
                     return $"RW Succ={pk.Succ} Written={pk.VerifyResult[0]} Matched={pk.VerifyResult[1]} FirstDiff={pk.VerifyResult[2]}";
                 default:
