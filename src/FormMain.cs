@@ -11,8 +11,8 @@ using System.Windows.Forms;
 namespace UnitedUI
 {
     /// <summary>
-    /// The main window. It owns the serial link, shows the register table, the monitors and a log, and sends
-    /// the commands of every form.
+    /// The main window. It owns the serial link, shows the register table, the monitors and a
+    /// log, and sends the commands of every form.
     /// </summary>
     class FormMain : Form
     {
