@@ -45,6 +45,6 @@ namespace UnitedUI
         public static FormMain FrmMain { get; set; }
         public static FormChangeMonInterval FrmChangeMonInterval { get; set; }
         public static FormChangeI2cSpeed FrmChangeI2cSpeed { get; set; }
-        public static FormChangeI2cAddr T_FrmChangeChipId { get; set; }
+        public static FormChangeI2cAddr FrmChangeI2cAddr { get; set; }
     }
 }

@@ -26,12 +26,12 @@ namespace UnitedUI
         }
         protected override void OnLoad(EventArgs e)
         {
-            Define.T_FrmChangeChipId = this;
+            Define.FrmChangeI2cAddr = this;
             base.OnLoad(e);
         }
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
-            Define.T_FrmChangeChipId = null;
+            Define.FrmChangeI2cAddr = null;
             base.OnFormClosed(e);
         }
     }

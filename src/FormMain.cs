@@ -283,7 +283,7 @@ namespace UnitedUI
                     return "HL Version=" + pk.JigLibVer;
                 case Packet.Kinds.RegReadI2cAddr:
                 case Packet.Kinds.RegWriteI2cAddr:
-                    Define.T_FrmChangeChipId?.ShowI2cAddr(pk.I2cAddr);
+                    Define.FrmChangeI2cAddr?.ShowI2cAddr(pk.I2cAddr);
                     return $"{pk.Kind} I2cAddr={pk.I2cAddr}";
                 case Packet.Kinds.RegWrite:
                     return $"RW Succ={pk.Succ} Written={pk.VerifyResult[0]} Matched={pk.VerifyResult[1]} FirstDiff={pk.VerifyResult[2]}";
