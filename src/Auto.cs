@@ -178,7 +178,7 @@ namespace UnitedUI
         private byte m_ch;
         private int m_iRCnt;
         private string m_sRegData;  //Read Register DATA
-        private string m_sChipID; //Read ChipID
+        private string m_sI2cAddr; //Read I2C address
 
         private string m_sSucc;
 
@@ -207,7 +207,7 @@ namespace UnitedUI
         public byte    Channel   { get => m_ch; }
         public int     RCount    { get => m_iRCnt; }
         public string  RegData   { get => m_sRegData; }
-        public string  I2cAddr       { get => m_sChipID; }
+        public string  I2cAddr       { get => m_sI2cAddr; }
 
         public string  Succ      { get => m_sSucc; }
         public string[] VerifyResult {get;} = new string[3];
@@ -234,7 +234,7 @@ namespace UnitedUI
             m_ch = 0;
             m_iRCnt = 0;
             m_sRegData = "";
-            m_sChipID = "";
+            m_sI2cAddr = "";
             m_sSucc = "";
             m_sFWVer = "";
             m_sMakeDate = "";
@@ -307,7 +307,7 @@ namespace UnitedUI
             m_touchPer = pk.m_touchPer;
             m_iRCnt = pk.m_iRCnt;
             m_sRegData = pk.m_sRegData;
-            m_sChipID = pk.m_sChipID;
+            m_sI2cAddr = pk.m_sI2cAddr;
             m_sSucc = pk.m_sSucc;
             m_sFWVer = pk.m_sFWVer;
             m_sMakeDate = pk.m_sMakeDate;
@@ -406,7 +406,7 @@ namespace UnitedUI
                         break;
                     case Kinds.RegReadI2cAddr:
                     case Kinds.RegWriteI2cAddr:
-                        m_sChipID = m_sData.Substring(0, 2);
+                        m_sI2cAddr = m_sData.Substring(0, 2);
                         break;
                     case Kinds.RegRead: //Read Register
                         // The first two hex digits are the register count. Both "FF" and 0 are
